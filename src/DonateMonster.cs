@@ -45,6 +45,7 @@ public class DonateMonster : MonoBehaviour
 				}	
 				m_bWasDonation  = false;
 				PlayerPrefs.SetInt("WasDonation", 0);
+				PlayerPrefs.SetInt("LastSetIndex", m_nLastSetIndex);
 			}		
 		}
 		
@@ -61,6 +62,10 @@ public class DonateMonster : MonoBehaviour
 	
 	private void InitMonsterSet(int nSetIndex,bool bWasDonation)
 	{
+		// Poor looks until a donation, rich ones after it.
+		MonsterSet coSet = _MonstersSet[nSetIndex];
+		_MonsterRenderer.material.mainTexture = bWasDonation ? coSet._Rich : coSet._Poor;
+		_HatRenderer.material.mainTexture = bWasDonation ? coSet._RichHat : coSet._PoorHat;
 	}
 	
 	

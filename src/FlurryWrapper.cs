@@ -19,7 +19,7 @@ public class FlurryWrapper
         FlurryAndroid.onStartSession(strKeyAndroid, false, false);
     }
 
-    public static void logEvent(string eventName, bool isTimed)
+    public static void logEvent(string eventName, bool isTimed = false)
     {
         FlurryAndroid.logEvent(eventName, isTimed);
     }

@@ -272,8 +272,9 @@ public class MonsterManager : MonoBehaviour {
 	// Puts a random monster from outside the stage on a slot and returns it
 	private Item ActionAddMonsterToScene () {
 		
-		// Weighted pick by _RandomSongValue. With weights 1 and 3 the total is 4, and a roll of 0
-		// or 1 picks the first. With all weights zero or above the loop always returns.
+		// Weighted pick by _RandomSongValue. With weights 1 and 3 the total is 4, and only a roll
+		// of 0 picks the first. With all weights zero the loop picks none and the uniform draw
+		// below picks one.
 		int nTotalValues = 0;
 		List<Item> vMonstersOutsideStage = new List<Item>();
 		for (int i = 0; i < _Monsters.Length; i++) {
@@ -288,7 +289,7 @@ public class MonsterManager : MonoBehaviour {
 			int nTemporalCount = 0;
 			for (int i = 0; i < vMonstersOutsideStage.Count; i++) {
 				nTemporalCount += vMonstersOutsideStage[i]._RandomSongValue;
-				if (nTemporalCount >= nRandIndex) {
+				if (nTemporalCount > nRandIndex) {
 					vMonstersOutsideStage[i].SetOnSlot(SlotManager.singleton.GetRandSlot());
 					return vMonstersOutsideStage[i];
 				}
@@ -345,21 +346,27 @@ public class MonsterManager : MonoBehaviour {
 	private void EvBtnPlayPressed () {
 		if (m_bRandomEnabled) {
 			m_bRandomEnabled = false;
-			EventRandomEnabled(m_bRandomEnabled);
+			if (EventRandomEnabled != null) {
+				EventRandomEnabled(m_bRandomEnabled);
+			}
 		}		
 	}
 
 	private void EvStartRecording (float fRecordDeltaTime) {
 		if (m_bRandomEnabled) {
 			m_bRandomEnabled = false;
-			EventRandomEnabled(m_bRandomEnabled);
+			if (EventRandomEnabled != null) {
+				EventRandomEnabled(m_bRandomEnabled);
+			}
 		}			
 	}
 	
 	private void EvStartPlayingRecordedSong (bool bLoop) {
 		if (m_bRandomEnabled) {
 			m_bRandomEnabled = false;
-			EventRandomEnabled(m_bRandomEnabled);
+			if (EventRandomEnabled != null) {
+				EventRandomEnabled(m_bRandomEnabled);
+			}
 		}	
 	}
 	#endregion

@@ -1,0 +1,56 @@
+// Stand-in for the Google in-app billing plug-in: no store is reached and nothing is paid, so every
+// purchase fails. Only a test's own call to GoogleIABManager.RaisePurchaseSucceededForTestsOnly
+// makes one succeed.
+using UnityEngine;
+
+public class GoogleIAB
+{
+	public static void purchaseProduct(string sku)
+	{
+		Debug.Log("GoogleIAB: purchase of " + sku + " requested");
+		GoogleIABManager.RaisePurchaseFailed("unpaid: no billing service");
+	}
+}
+
+public class GoogleIABManager
+{
+	public static event System.Action<GooglePurchase> purchaseSucceededEvent;
+	public static event System.Action<string> purchaseFailedEvent;
+
+	internal static void RaisePurchaseFailed(string error)
+	{
+		Debug.Log("GoogleIAB: purchase failed: " + error);
+		if (purchaseFailedEvent != null)
+			purchaseFailedEvent(error);
+	}
+
+	/// <summary>
+	/// FOR TESTS ONLY: raises purchaseSucceededEvent for productId as a paid purchase would. Nothing
+	/// in the game or the player calls it.
+	/// </summary>
+	public static void RaisePurchaseSucceededForTestsOnly(string productId)
+	{
+		if (purchaseSucceededEvent != null)
+			purchaseSucceededEvent(new GooglePurchase(productId));
+	}
+}
+
+public class GooglePurchase
+{
+	public string productId { get; private set; }
+
+	internal GooglePurchase(string strProductId)
+	{
+		productId = strProductId;
+	}
+
+	public override string ToString()
+	{
+		return "GooglePurchase " + productId;
+	}
+}
+
+// A product's details as the store lists them; the game reads none.
+public class GoogleSkuInfo
+{
+}
