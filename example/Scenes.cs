@@ -223,8 +223,8 @@ public static class Scenes
 
 		DialogSongSelector selector = BuildSongSelector();
 		dm._Dialogs = new TDialog[] { BuildStageMenu(selector), BuildStageBanner(), selector, BuildNowPlaying(),
-			Notice<DialogCrystalsAvailable>("DialogCristal", 1.6f, "Touch the crystals to play along!"),
-			Notice<DialogMoonWalkAvailable>("DialogMoonwalk", -1.4f, "Drag the dancer to filter the music!"), BuildConfirm(100) };
+			Notice<DialogCrystalsAvailable>("DialogCristal", "Touch the crystals to play along!"),
+			Notice<DialogMoonWalkAvailable>("DialogMoonwalk", "Drag the dancer to filter the music!"), BuildConfirm(100) };
 	}
 	#endregion
 
@@ -316,7 +316,7 @@ public static class Scenes
 		d._Slots = new DialogSongSelector.SlotData[4];
 		for (int i = 0; i < d._Slots.Length; i++)
 		{
-			GameObject row = Quad("Slot" + (i + 1), d.transform, 0, 2.3f - 1.4f * i, Color.white);
+			GameObject row = Quad("SongSlot" + (i + 1), d.transform, 0, 2.3f - 1.4f * i, Color.white);
 			DialogSongSelector.SlotData s = new DialogSongSelector.SlotData { _BoxCollider = Box(row, 5.6f, 1.3f, 0.2f) };
 			s._TextNumber = Text("Number", row.transform, -2.4f, 0, "");
 			s._TextNameTime = Text("NameTime", row.transform, -0.8f, 0, "");
@@ -338,17 +338,17 @@ public static class Scenes
 
 	static DialogNowPlaying BuildNowPlaying()
 	{
-		DialogNowPlaying d = Dialog<DialogNowPlaying>("DialogNowPlaying", 100, -3.55f, 4, 6, 1.2f, Grey);
+		DialogNowPlaying d = Dialog<DialogNowPlaying>("DialogNowPlaying", 100, -0.47f, 4, 6, 1.2f, Grey);
 		d._SongName = Text("SongName", d.transform, -0.6f, 0, "");
 		Button("ButtonStop", d.transform, 2.4f, 0, 0.9f, 0.9f, Red);
 		Done<DialogFadeInOut>(d, true);
 		return d;
 	}
 
-	// A notice that any of its buttons closes.
-	static T Notice<T>(string strName, float y, string strText) where T : TDialog
+	// A notice that any of its buttons closes (the two never show together).
+	static T Notice<T>(string strName, string strText) where T : TDialog
 	{
-		T d = Dialog<T>(strName, 100, y, 2, 5, 2.6f, Navy);
+		T d = Dialog<T>(strName, 100, 1.6f, 2, 5, 2.6f, Navy);
 		Text("Text", d.transform, 0, 0.5f, strText);
 		Button("BtnOk", d.transform, 0, -0.6f, 2, 0.8f, Green);
 		Done<DialogBounceScaleInOut>(d, true);
