@@ -18,6 +18,18 @@ public static class Scenes
 		Green = new Color(0.2f, 0.7f, 0.3f), Red = new Color(0.8f, 0.2f, 0.2f), Gold = new Color(1f, 0.8f, 0.2f),
 		Teal = new Color(0.1f, 0.6f, 0.6f), Cyan = new Color(0.4f, 0.9f, 1f);
 
+	/// <summary>The product id that DonateMonster's purchase switch credits, read from its code, as
+	/// the editor's inspector would have held it.</summary>
+	static string DonationProductId()
+	{
+		System.Reflection.MethodInfo mi = typeof(DonateMonster).GetMethod("EvPurchaseSuccesfull", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+		byte[] il = mi.GetMethodBody().GetILAsByteArray();
+		for (int i = 0; i + 4 < il.Length; i++)
+			if (il[i] == 0x72 && il[i + 4] == 0x70) // ldstr of a string token
+				return mi.Module.ResolveString(System.BitConverter.ToInt32(il, i + 1));
+		return null;
+	}
+
 	public static void Build(string strLevel)
 	{
 		new GameObject("GameInput").AddComponent<GameInput>();
@@ -198,7 +210,7 @@ public static class Scenes
 		dmo._Collider = Box(donate, 1.2f, 1.6f, 1);
 		dmo._MonsterRenderer = donate.GetComponent<Renderer>();
 		dmo._HatRenderer = Quad("Hat", donate.transform, 0, 0.8f, Color.white).GetComponent<Renderer>();
-		dmo._PurchaseProductID = "donation";
+		dmo._PurchaseProductID = DonationProductId();
 		dmo._NumDaysResetDonation = 7;
 		dmo._MonstersSet = new DonateMonster.MonsterSet[2];
 		for (int i = 0; i < 2; i++)
