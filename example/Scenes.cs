@@ -82,7 +82,8 @@ public static class Scenes
 		mm._SfxBtnPressed = Sound(Obj("SfxBtnPressed", t, 0, 0, 0), "SfxBtnPressed", 0.2f);
 		DialogFadeInOut fade = Done<DialogFadeInOut>(mm, false);
 		// The stage buttons' glows, faded in turn while the menu shows (not part of the menu's fade).
-		GameObject glow = Obj("Glow", t, 0, 0, -0.2f);
+		// Not under the menu, which goes inactive once hidden: the glow's own hide must run to its end.
+		GameObject glow = Obj("Glow", null, 0, 0, 3.8f);
 		mm._Stage1Glow = Quad("Stage1Glow", glow.transform, 0, 2.2f, Gold);
 		mm._StrStage1Glow = Quad("StrStage1Glow", glow.transform, 0, 2.2f, Gold);
 		mm._Stage2Glow = Quad("Stage2Glow", glow.transform, 0, 0.6f, Gold);

@@ -241,15 +241,18 @@ namespace UnityEngine
 			get { return new Texture2D(8, 8) { name = url, m_vBytes = bytes }; }
 		}
 
-		/// <summary>Bytes that begin with the bundle signature open as a bundle named after the file.</summary>
+		/// <summary>Bytes that begin with the bundle signature open, once, as a bundle named after the
+		/// file.</summary>
 		public AssetBundle assetBundle
 		{
 			get
 			{
-				if (error != null || bytes.Length < 7 || Encoding.ASCII.GetString(bytes, 0, 7) != "UnityFS") return null;
-				return new AssetBundle { name = Path.GetFileNameWithoutExtension(url.Split('?')[0]) };
+				if (m_Bundle == null && error == null && bytes.Length >= 7 && Encoding.ASCII.GetString(bytes, 0, 7) == "UnityFS")
+					m_Bundle = new AssetBundle { name = Path.GetFileNameWithoutExtension(url.Split('?')[0]) };
+				return m_Bundle;
 			}
 		}
+		AssetBundle m_Bundle;
 
 		public static WWW LoadFromCacheOrDownload(string url, int version)
 		{

@@ -115,10 +115,12 @@ namespace UnityEngine
 			RunInvokes();
 			RunCoroutines();
 			foreach (Component c in s_vFrame)
-			{
 				if (c is Animation && Live((Behaviour)c)) ((Animation)c).Advance(Time.deltaTime);
-				if (c is AudioSource && Live((Behaviour)c)) ((AudioSource)c).Advance(Time.deltaTime);
-			}
+			// Every playing source moves on, those made in this frame too, so songs started together
+			// stay in step.
+			foreach (GameObject go in Objects)
+				foreach (Component c in go.m_vComponents)
+					if (c is AudioSource && Live((Behaviour)c)) ((AudioSource)c).Advance(Time.deltaTime);
 			CheckTriggers();
 			foreach (MonoBehaviour mb in Behaviours())
 				if (mb.m_bStarted && Live(mb)) Send(mb, "OnGUI");
