@@ -18,7 +18,7 @@ public class ExtrasTests : GameTest
 
 	// Play time adds up over sessions; crystals unlock at the first load after 60 s, with the notice.
 	[Fact]
-	public void CrystalsAppearAtLoadAfterAMinuteOfPlay()
+	public void J16_CrystalsAppearAtLoadAfterAMinuteOfPlay()
 	{
 		StartStage(1);
 		Run("wait 31");
@@ -46,7 +46,7 @@ public class ExtrasTests : GameTest
 	}
 
 	[Fact]
-	public void PausedTimeIsNotPlayTime()
+	public void J16_PausedTimeIsNotPlayTime()
 	{
 		StartStage(1);
 		Run("wait 20", "pause", "wait 60", "resume", "wait 10");
@@ -57,7 +57,7 @@ public class ExtrasTests : GameTest
 	}
 
 	[Fact]
-	public void CrystalTouchPlaysMasterSampleAtStageVolume()
+	public void J16_CrystalTouchPlaysMasterSampleAtStageVolume()
 	{
 		StartStage(1);
 		Run("wait 61");
@@ -77,10 +77,9 @@ public class ExtrasTests : GameTest
 		}
 		Assert.NotEqual(CM._AnimVolume.Evaluate(0), CM._AnimVolume.Evaluate(1 / 5f));
 
-		// A slide sounds each crystal it enters once.
-		Run("down 0 Crystal1", "move 0 Crystal2", "move 0 Crystal2", "move 0 Crystal3", "up 0");
-		Assert.Equal(3, Playing().Length);
-		Assert.Equal(new[] { "1", "2", "3" }, Playing().Select(s => s.Substring(12, 1)));
+		// A slide sounds each crystal it enters once, again after leaving them all.
+		Run("down 0 Crystal1", "move 0 Crystal2", "move 0 Crystal2", "move 0 Crystal3", "move 0 Slot3", "move 0 Crystal3", "up 0");
+		Assert.Equal(new[] { "1", "2", "3", "3" }, Playing().Select(s => s.Substring(12, 1)));
 
 		// At most _MaxNumPlaying at once.
 		Run("wait 1.5");
@@ -91,7 +90,7 @@ public class ExtrasTests : GameTest
 
 	// Enough time with crystals off at the stage's wake: crystals now, the moonwalk at the next load.
 	[Fact]
-	public void MoonwalkUnlocksAndDraggingTheDancerSweepsFilters()
+	public void J17_MoonwalkUnlocksAndDraggingTheDancerSweepsFilters()
 	{
 		StartStage(1);
 		Run("wait 91");
@@ -142,7 +141,7 @@ public class ExtrasTests : GameTest
 	}
 
 	[Fact]
-	public void FilterSliderFollowsAnyDragAndEasesBack()
+	public void J18_FilterSliderFollowsAnyDragAndEasesBack()
 	{
 		StartStage(2);
 		LowHiPasFilter f = Find<LowHiPasFilter>();
@@ -170,7 +169,7 @@ public class ExtrasTests : GameTest
 	}
 
 	[Fact]
-	public void DancerFollowsCurvesAndTurnsOnKeys()
+	public void J19_DancerFollowsCurvesAndTurnsOnKeys()
 	{
 		StartStage(2);
 		MichaelJacksonScript mj = Find<MichaelJacksonScript>();
@@ -220,7 +219,7 @@ public class ExtrasTests : GameTest
 	}
 
 	[Fact]
-	public void TiltMovesLightsInTheirBoxAndOrientationRecalibrates()
+	public void J20_TiltMovesLightsInTheirBoxAndOrientationRecalibrates()
 	{
 		try
 		{
@@ -257,7 +256,7 @@ public class ExtrasTests : GameTest
 	}
 
 	[Fact]
-	public void DonationNeedsPaymentThenShowsRichSetAndRemovesAds()
+	public void J21_DonationNeedsPaymentThenShowsRichSetAndRemovesAds()
 	{
 		StartStage(1);
 		Run("wait 15");
@@ -288,7 +287,7 @@ public class ExtrasTests : GameTest
 
 	// A donation lasts _NumDaysResetDonation days; then the next set comes, poor, wrapping round.
 	[Fact]
-	public void DonationRunsOutAfterItsDays()
+	public void J21_DonationRunsOutAfterItsDays()
 	{
 		foreach (var c in new[] { new { Days = 6, Tex = "Set1Rich", Set = 0 }, new { Days = 8, Tex = "Set2Poor", Set = 1 }, new { Days = 8, Tex = "Set1Poor", Set = 0 } })
 		{
@@ -306,7 +305,7 @@ public class ExtrasTests : GameTest
 	}
 
 	[Fact]
-	public void AdAfter15SecondsHouseBannerLinkAndQuitRemovesAd()
+	public void J22_AdAfter15SecondsHouseBannerLinkAndQuitRemovesAd()
 	{
 		Start(null, "wait 6", "tap BtnStrStage1");
 		while (Application.loadedLevelName != "Game_music01")
@@ -332,7 +331,7 @@ public class ExtrasTests : GameTest
 	}
 
 	[Fact]
-	public void NoAdBannerAfterADonation()
+	public void J22_NoAdBannerAfterADonation()
 	{
 		StartStage(1);
 		GoogleIABManager.RaisePurchaseSucceededForTestsOnly(Find<DonateMonster>()._PurchaseProductID);

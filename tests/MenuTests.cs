@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using UnityEngine;
@@ -71,6 +72,7 @@ public class MenuTests : GameTest
 		Run("wait 1");
 		Assert.Equal(1f, AudioListener.volume);
 		Assert.False(fs._FadeInOut.gameObject.activeSelf);
+		Assert.False(fs.enabled);
 		Assert.True(GameInput.IsActive);
 		Assert.Same(fs, Find<FadeScreen>());
 
@@ -204,13 +206,17 @@ public class MenuTests : GameTest
 	{
 		Start(null, "wait 6");
 		DialogMultiFadeInOut glow = Find<DialogMainMenu>()._GlowFadeInOut;
-		DialogConfirm confirm = null;
-		int nGlowEnd = 0;
-		glow._EvHidingEnd += () => nGlowEnd++;
+		TDialog confirm = DialogManager.singleton["DialogConfirm"];
+		List<string> vEnds = new List<string>();
+		foreach (TDialog d in new[] { DialogManager.singleton["Credits"], confirm })
+		{
+			d.EvDialogEndShowing += n => vEnds.Add(n + " shown");
+			d.EvDialogEndHiding += n => vEnds.Add(n + " hidden");
+		}
+		glow._EvHidingEnd += () => vEnds.Add("glow hidden");
 		// The menu's fade and its glow's multi-fade end hidden; focus goes to Credits.
 		Run("tap BtnCredits", "wait 2.2");
 		Assert.False(On("DialogMainMenu"));
-		Assert.Equal(1, nGlowEnd);
 		Assert.False(glow.gameObject.activeSelf);
 		Run("key Escape", "wait 1");
 		Assert.True(On("DialogMainMenu"));
@@ -218,7 +224,6 @@ public class MenuTests : GameTest
 		Assert.False(On("DialogConfirm"));
 		// The modal confirm (bounce-scale) takes every touch, even outside it.
 		Run("tap BtnExit", "wait 1");
-		confirm = Find<DialogConfirm>();
 		Assert.True(confirm.IsActive);
 		Run("tap BtnIDLogo", "tap BtnStrStage1", "wait 1");
 		Assert.Empty(Engine.OpenedUrls);
@@ -229,6 +234,7 @@ public class MenuTests : GameTest
 		Assert.False(P.Stopped);
 		Run("tap BtnIDLogo");
 		Assert.Single(Engine.OpenedUrls);
+		Assert.Equal(new[] { "Credits shown", "glow hidden", "Credits hidden", "DialogConfirm shown", "DialogConfirm hidden" }, vEnds);
 	}
 
 	[Fact]
@@ -303,8 +309,7 @@ public class MenuTests : GameTest
 		got = null;
 		Co(AssetBundleLoader.LoadScene("Scene", null, url, 1, ok, fail));
 		Run("wait 0.1");
-		Assert.NotNull(got);
-		Assert.NotNull(AssetBundleLoader.GetBundle("Scene"));
+		Assert.Same(got, AssetBundleLoader.GetBundle("Scene"));
 		File.Delete(src);
 		AssetBundleLoader.UnloadBundle("Scene");
 		Co(AssetBundleLoader.LoadScene("Scene", null, url, 1, ok, fail));
@@ -451,21 +456,5 @@ public class MenuTests : GameTest
 		Assert.False(P.Stopped);
 		Assert.DoesNotContain("Exception", Log);
 		Assert.True(Find<DialogMainMenu>().IsActive);
-	}
-
-	[Fact]
-	public void J26_LoadSceneKeepsTheBundleItHandsOut()
-	{
-		AssetBundleLoader.UnloadAll();
-		Start(null);
-		string src = Path.Combine(Dir, "s.unity3d");
-		File.WriteAllBytes(src, Encoding.ASCII.GetBytes("UnityFS scene"));
-		AssetBundle got = null;
-		Co(AssetBundleLoader.LoadScene("Scene", null, "file://" + src, 1, (b, n) => got = b, null));
-		Run("wait 0.1");
-		Assert.Same(got, AssetBundleLoader.GetBundle("Scene"));
-		AssetBundleLoader.UnloadAll();
-		Run("wait 0.1");
-		Assert.True(got == null);
 	}
 }

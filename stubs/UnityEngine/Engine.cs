@@ -44,6 +44,7 @@ namespace UnityEngine
 			Input.Reset();
 			Random.s_Random = new System.Random(0);
 			AudioListener.volume = 1;
+			iPhoneSettings.screenOrientation = iPhoneScreenOrientation.Portrait;
 			Application.s_strPersistent = Path.GetFullPath(Path.Combine(dataRoot, "Documents"));
 			Application.s_strData = Path.GetFullPath(Path.Combine(dataRoot, "Game.app", "Data"));
 			Application.s_nLevel = -1;
