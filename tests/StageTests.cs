@@ -158,8 +158,8 @@ public class StageTests : GameTest
 		Assert.Contains("Keyboard open: New Song 1", Log);
 		Run("type A very long song name", "wait 2");
 		Assert.True(File.Exists(File0));
-		Assert.Equal("A very long song", PlayerPrefs.GetString("SongName_2_0"));
-		Assert.InRange(PlayerPrefs.GetFloat("SongLength_2_0"), 3f, 3.2f);
+		Assert.Equal("A very long song", PlayerPrefs.GetString("SongName_2_0", ""));
+		Assert.InRange(PlayerPrefs.GetFloat("SongLength_2_0", 0), 3f, 3.2f);
 		Assert.Contains("<b>A very long song</b>\n(00:03)", SlotText(0));
 		Assert.Contains("Empty", SlotText(1));
 		Assert.True(Menu._BtnFolderFade.Visible && Menu._BtnFolderGlow.activeSelf);
@@ -200,8 +200,8 @@ public class StageTests : GameTest
 		Assert.Contains("Empty", SlotText(0));
 		Record("Other");
 		Assert.True(File.Exists(File0) && File.Exists(Path.Combine(Dir, "Documents", "Song_3_0.dat")));
-		Assert.Equal("Tune", PlayerPrefs.GetString("SongName_2_0"));
-		Assert.Equal("Other", PlayerPrefs.GetString("SongName_3_0"));
+		Assert.Equal("Tune", PlayerPrefs.GetString("SongName_2_0", ""));
+		Assert.Equal("Other", PlayerPrefs.GetString("SongName_3_0", ""));
 	}
 
 	[Fact]

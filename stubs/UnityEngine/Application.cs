@@ -47,15 +47,13 @@ namespace UnityEngine
 	{
 		public int fingerId;
 		public Vector2 position;
-		public Vector2 deltaPosition;
 		public TouchPhase phase;
 	}
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Menu = 319
+		None = 0, Escape = 27,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
 	}
 
 	public static class Input
@@ -67,7 +65,6 @@ namespace UnityEngine
 		public static Vector3 acceleration = new Vector3(0, 0, -1);
 
 		public static int touchCount { get { return s_vTouches.Count; } }
-		public static Touch[] touches { get { return s_vTouches.ToArray(); } }
 		public static Touch GetTouch(int index) { return s_vTouches[index]; }
 		public static bool GetKeyUp(KeyCode key) { return s_vKeysUp.Contains(key); }
 
@@ -91,7 +88,6 @@ namespace UnityEngine
 			{
 				Touch t = s_vTouches[i];
 				t.phase = TouchPhase.Stationary;
-				t.deltaPosition = Vector2.zero;
 				s_vTouches[i] = t;
 			}
 			foreach (KeyValuePair<Touch, bool> q in s_vQueued)
@@ -105,7 +101,6 @@ namespace UnityEngine
 				}
 				Touch old = s_vTouches[i];
 				if (!q.Value) n.position = old.position;
-				n.deltaPosition = n.position - old.position;
 				if (old.phase == TouchPhase.Began && n.phase == TouchPhase.Moved) n.phase = TouchPhase.Began;
 				s_vTouches[i] = n;
 			}
@@ -181,19 +176,16 @@ namespace UnityEngine
 			JsonElement e;
 			return s_vValues.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.Number ? (int)e.GetDouble() : defaultValue;
 		}
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static float GetFloat(string key, float defaultValue)
 		{
 			JsonElement e;
 			return s_vValues.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
 		}
-		public static float GetFloat(string key) { return GetFloat(key, 0); }
 		public static string GetString(string key, string defaultValue)
 		{
 			JsonElement e;
 			return s_vValues.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
 		}
-		public static string GetString(string key) { return GetString(key, ""); }
 	}
 
 	public class AssetBundle : Object

@@ -79,7 +79,6 @@ namespace UnityEngine
 		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; }
 		public void SetTriangles(int[] triangles, int submesh) { this.triangles = triangles; }
 		public void RecalculateBounds() { }
-		public void RecalculateNormals() { }
 	}
 
 	public class MeshFilter : Component

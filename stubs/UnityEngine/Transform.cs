@@ -74,7 +74,6 @@ namespace UnityEngine
 			get { return m_Parent == null ? m_qRotation : m_Parent.rotation * m_qRotation; }
 			set { m_qRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale
 		{
 			get { return m_Parent == null ? m_vScale : Vector3.Scale(m_Parent.lossyScale, m_vScale); }
@@ -93,8 +92,6 @@ namespace UnityEngine
 			if (m_Parent != null) p = m_Parent.InverseTransformPoint(p);
 			return Unscale(Quaternion.Inverse(m_qRotation) * (p - m_vPosition));
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 		/// <summary>A world vector in local units, scale included.</summary>
 		internal Vector3 InverseTransformVector(Vector3 v)
 		{
