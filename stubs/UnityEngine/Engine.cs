@@ -104,14 +104,15 @@ namespace UnityEngine
 			s_vFrame.Clear();
 			foreach (GameObject go in s_vObjects)
 				if (!go.m_bAsset && !go.m_bDestroyed && go.activeInHierarchy) s_vFrame.AddRange(go.m_vComponents);
+			List<MonoBehaviour> vBehaviours = Behaviours();
 
-			foreach (MonoBehaviour mb in Behaviours())
+			foreach (MonoBehaviour mb in vBehaviours)
 				if (mb.m_bAwoken && !mb.m_bStarted && Live(mb))
 				{
 					mb.m_bStarted = true;
 					Send(mb, "Start");
 				}
-			foreach (MonoBehaviour mb in Behaviours())
+			foreach (MonoBehaviour mb in vBehaviours)
 				if (mb.m_bStarted && Live(mb)) Send(mb, "Update");
 			RunInvokes();
 			RunCoroutines();
@@ -123,7 +124,7 @@ namespace UnityEngine
 				foreach (Component c in go.m_vComponents)
 					if (c is AudioSource && Live((Behaviour)c)) ((AudioSource)c).Advance(Time.deltaTime);
 			CheckTriggers();
-			foreach (MonoBehaviour mb in Behaviours())
+			foreach (MonoBehaviour mb in vBehaviours)
 				if (mb.m_bStarted && Live(mb)) Send(mb, "OnGUI");
 			EndFrame();
 		}
@@ -367,13 +368,7 @@ namespace UnityEngine
 		/// point at the copies. The copy then wakes.</summary>
 		internal static Object Instantiate(Object original)
 		{
-			if (original is Component)
-			{
-				GameObject go = (GameObject)Instantiate(((Component)original).gameObject);
-				return go.GetComponent(original.GetType());
-			}
-			GameObject src = original as GameObject;
-			if (src == null) return (Object)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
+			GameObject src = (GameObject)original;
 			Dictionary<object, object> vMap = new Dictionary<object, object>();
 			List<Component[]> vPairs = new List<Component[]>();
 			GameObject copy;
