@@ -3,8 +3,8 @@
 // (blank textures, silent clips of a set length, materials with a colour) that the scripts read.
 // Layout: dialogs live in their own space, 100 pixels a unit, seen by an orthographic camera (the
 // main camera in MainMenu, GUICamera at x = 100 on the stages); FadeScreen's quad and camera sit at
-// x = -100; a stage's world is seen by the main camera from z = -22 (about 71 pixels a unit at
-// z = 0). Dialog colliders are on layer 8, monsters on layer 9, everything else on layer 0.
+// x = -100; a stage's world is seen by the main camera from z = -22 on stage 1, z = -5000 on
+// stage 2 (about 71 pixels a unit at z = 0). Dialog colliders are on layer 8, monsters on layer 9, everything else on layer 0.
 using UnityEngine;
 
 public static class Scenes
@@ -124,9 +124,12 @@ public static class Scenes
 		string strMusic = bFirst ? "Music01" : "Music02";
 		float fSongLength = bFirst ? 8 : 6;
 		// Perspective on the first stage (DialogAudioFilters measures drags 22 units away),
-		// orthographic on the second (LowHiPasFilter measures them at depth 0).
-		Camera main = Cam("Main Camera", null, 0, 0, -22, !bFirst, bFirst ? 40 : 8, 0);
+		// orthographic on the second (LowHiPasFilter measures them at depth 0), and far back there:
+		// ManagerSortScale gives depth by moving towards the camera's position, which keeps a point
+		// on screen only when the camera is far from the stage.
+		Camera main = Cam("Main Camera", null, 0, 0, bFirst ? -22 : -5000, !bFirst, bFirst ? 40 : 8, 0);
 		main.tag = "MainCamera";
+		main.far = 5100;
 		AudioLowPassFilter lowPass = main.gameObject.AddComponent<AudioLowPassFilter>();
 		AudioHighPassFilter highPass = main.gameObject.AddComponent<AudioHighPassFilter>();
 		Camera gui = Cam("GUICamera", null, 100, 0, -10, true, H / 2, 1);

@@ -105,6 +105,19 @@ public class StageTests : GameTest
 	}
 
 	[Fact]
+	public void Stage2_MonsterDrawnUnderFingerAndOnSlot()
+	{
+		StartStage(2);
+		Run("down 0 Monster3", "move 0 100 900");
+		Vector2 p = Player.OnScreen(M(3).transform.position).Value;
+		Assert.True((p - new Vector2(100, 900)).magnitude < 2, p.ToString());
+		Run("move 0 Slot2", "up 0", "wait 2");
+		Assert.Same(S(2), M(3).COSlot);
+		p = Player.OnScreen(M(3).transform.position).Value;
+		Assert.True((p - Player.OnScreen(S(2).transform.position).Value).magnitude < 2, p.ToString());
+	}
+
+	[Fact]
 	public void J9_RandomizerActsEveryOtherLoopUntilOff()
 	{
 		StartStage(2);
