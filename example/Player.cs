@@ -7,6 +7,7 @@
 //   down ID NAME|X Y, move ID NAME|X Y, up ID     one finger's touch, a frame each
 //   key KEYNAME             a key (KeyCode name) released;  type TEXT   into the open keyboard
 //   tilt X Y Z              the acceleration;  pause / resume   the application paused or resumed
+//   orient NAME             the screen orientation (iPhoneScreenOrientation name)
 //   screen                  prints what is shown
 // It stops at the end of the commands or on Application.Quit, destroying everything.
 // Usage: Player [--data DIR] [--news URL] [SCRIPT]. Everything prints to Console.Out.
@@ -146,6 +147,10 @@ public class Player
 				break;
 			case "tilt":
 				Engine.Tilt(new Vector3(F(v[1]), F(v[2]), F(v[3])));
+				Frame();
+				break;
+			case "orient":
+				iPhoneSettings.screenOrientation = (iPhoneScreenOrientation)Enum.Parse(typeof(iPhoneScreenOrientation), v[1], true);
 				Frame();
 				break;
 			case "pause":

@@ -221,38 +221,30 @@ public class ExtrasTests : GameTest
 	[Fact]
 	public void J20_TiltMovesLightsInTheirBoxAndOrientationRecalibrates()
 	{
-		try
-		{
-			StartStage(1);
-			Run("wait 2");
-			AccelLights al = Find<AccelLights>();
-			Transform t = al.transform;
-			Vector3 p0 = t.localPosition;
-			// Held as at calibration: the lights stay.
-			Run("wait 1");
-			Assert.Equal(p0, t.localPosition);
-			Run("tilt 0.6 0 -0.8", "wait 5");
-			Assert.Equal(al._MaxPos.x, t.localPosition.x, 2);
-			Assert.Equal(p0.y, t.localPosition.y, 3);
-			Run("tilt -0.2 0.2 -0.96", "wait 1");
-			Assert.InRange(t.localPosition.x, al._MinPos.x, al._MaxPos.x - 0.1f);
-			Assert.True(t.localPosition.y > p0.y);
-			// A new orientation takes the pose held now as the rest pose.
-			iPhoneSettings.screenOrientation = iPhoneScreenOrientation.LandscapeLeft;
-			Run("wait 3");
-			Vector3 p1 = t.localPosition;
-			Run("wait 2");
-			Assert.Equal(p1.x, t.localPosition.x, 3);
-			Assert.Equal(p1.y, t.localPosition.y, 3);
-			// Back to flat is now a tilt the other way.
-			Run("tilt 0 0 -1", "wait 5");
-			Assert.InRange(t.localPosition.x, p1.x + 0.1f, al._MaxPos.x);
-			Assert.Equal(al._MinPos.y, t.localPosition.y, 0.05f);
-		}
-		finally
-		{
-			iPhoneSettings.screenOrientation = iPhoneScreenOrientation.Portrait;
-		}
+		StartStage(1);
+		Run("wait 2");
+		AccelLights al = Find<AccelLights>();
+		Transform t = al.transform;
+		Vector3 p0 = t.localPosition;
+		// Held as at calibration: the lights stay.
+		Run("wait 1");
+		Assert.Equal(p0, t.localPosition);
+		Run("tilt 0.6 0 -0.8", "wait 5");
+		Assert.Equal(al._MaxPos.x, t.localPosition.x, 2);
+		Assert.Equal(p0.y, t.localPosition.y, 3);
+		Run("tilt -0.2 0.2 -0.96", "wait 1");
+		Assert.InRange(t.localPosition.x, al._MinPos.x, al._MaxPos.x - 0.1f);
+		Assert.True(t.localPosition.y > p0.y);
+		// A new orientation takes the pose held now as the rest pose.
+		Run("orient LandscapeLeft", "wait 3");
+		Vector3 p1 = t.localPosition;
+		Run("wait 2");
+		Assert.Equal(p1.x, t.localPosition.x, 3);
+		Assert.Equal(p1.y, t.localPosition.y, 3);
+		// Back to flat is now a tilt the other way.
+		Run("tilt 0 0 -1", "wait 5");
+		Assert.InRange(t.localPosition.x, p1.x + 0.1f, al._MaxPos.x);
+		Assert.Equal(al._MinPos.y, t.localPosition.y, 0.05f);
 	}
 
 	[Fact]
