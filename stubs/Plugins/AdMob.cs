@@ -5,11 +5,11 @@ using UnityEngine;
 
 public enum AdMobBannerType { Phone_320x50, Tablet_728x90, SmartBanner }
 
-public enum AdMobAdPosition { TopCenter, BottomCenter }
+public enum AdMobAdPosition { BottomCenter }
 
-public enum AdMobAndroidAd { phone320x50, smartBanner }
+public enum AdMobAndroidAd { smartBanner }
 
-public enum AdMobAdPlacement { TopCenter, BottomCenter }
+public enum AdMobAdPlacement { BottomCenter }
 
 public class AdMobAndroid
 {

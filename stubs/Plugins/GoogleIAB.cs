@@ -15,13 +15,10 @@ public class GoogleIAB
 public class GoogleIABManager
 {
 	public static event System.Action<GooglePurchase> purchaseSucceededEvent;
-	public static event System.Action<string> purchaseFailedEvent;
 
 	internal static void RaisePurchaseFailed(string error)
 	{
 		Debug.Log("GoogleIAB: purchase failed: " + error);
-		if (purchaseFailedEvent != null)
-			purchaseFailedEvent(error);
 	}
 
 	/// <summary>
@@ -42,11 +39,6 @@ public class GooglePurchase
 	internal GooglePurchase(string strProductId)
 	{
 		productId = strProductId;
-	}
-
-	public override string ToString()
-	{
-		return "GooglePurchase " + productId;
 	}
 }
 

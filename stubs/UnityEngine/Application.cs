@@ -9,7 +9,7 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
 	public static class Application
 	{
@@ -41,7 +41,7 @@ namespace UnityEngine
 		internal static void Advance(float dt) { s_fTime += dt; s_nFrame++; }
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Stationary, Ended }
 
 	public struct Touch
 	{
@@ -52,8 +52,7 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0, Escape = 27,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
+		None = 0, Escape = 27, F = 102, L = 108, R = 114
 	}
 
 	public static class Input
@@ -201,7 +200,6 @@ namespace UnityEngine
 		public readonly string url;
 		public byte[] bytes = new byte[0];
 		public string error;
-		public bool isDone { get { return true; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 
 		public WWW(string url)

@@ -7,11 +7,10 @@ namespace UnityEngine
 {
 	public class AudioClip : Object
 	{
-		public int samples, channels = 1, frequency = 44100;
-		public float length { get { return (float)samples / frequency; } }
+		public int samples, frequency = 44100;
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
 		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+			return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
 		}
 	}
 

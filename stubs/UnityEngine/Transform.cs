@@ -79,7 +79,6 @@ namespace UnityEngine
 			get { return m_Parent == null ? m_vScale : Vector3.Scale(m_Parent.lossyScale, m_vScale); }
 		}
 		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Vector3 TransformPoint(Vector3 p)
