@@ -4,7 +4,8 @@
 // Layout: dialogs live in their own space, 100 pixels a unit, seen by an orthographic camera (the
 // main camera in MainMenu, GUICamera at x = 100 on the stages); FadeScreen's quad and camera sit at
 // x = -100; a stage's world is seen by the main camera from z = -22 on stage 1, z = -5000 on
-// stage 2 (about 71 pixels a unit at z = 0). Dialog colliders are on layer 8, monsters on layer 9, everything else on layer 0.
+// stage 2 (about 71 pixels a unit at z = 0). Dialog colliders are on layer 8, monsters on layer 9,
+// everything else on layer 0.
 using UnityEngine;
 
 public static class Scenes
@@ -129,7 +130,8 @@ public static class Scenes
 		// on screen only when the camera is far from the stage.
 		Camera main = Cam("Main Camera", null, 0, 0, bFirst ? -22 : -5000, !bFirst, bFirst ? 40 : 8, 0);
 		main.tag = "MainCamera";
-		main.far = 5100;
+		if (!bFirst)
+			main.far = 5100;
 		AudioLowPassFilter lowPass = main.gameObject.AddComponent<AudioLowPassFilter>();
 		AudioHighPassFilter highPass = main.gameObject.AddComponent<AudioHighPassFilter>();
 		Camera gui = Cam("GUICamera", null, 100, 0, -10, true, H / 2, 1);
