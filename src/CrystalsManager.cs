@@ -392,8 +392,9 @@ public class CrystalsManager : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// On pause, the session time is added and saved. On resume, the session start is reset so the
-	/// paused time is not counted.
+	/// On pause, the session time is added and saved and the session start moves to now. On resume,
+	/// the session start is reset so the paused time is not counted. Before loading ends, neither
+	/// counts.
 	/// </summary>
 	private void OnApplicationPause(bool bPause)
 	{
@@ -401,8 +402,9 @@ public class CrystalsManager : MonoBehaviour {
 		{
 			m_fTimePlayed += Time.time - m_fCurrentTime;
 		    PlayerPrefs.SetFloat("PlayedTime",m_fTimePlayed);
+			m_fCurrentTime = Time.time;
 		}
-		else
+		else if(m_fCurrentTime > 0.0f)
 		{
 			m_fCurrentTime = Time.time;
 		}

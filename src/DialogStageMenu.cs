@@ -112,7 +112,7 @@ public class DialogStageMenu : TDialog
 				}
 				break;
 			case "2.BtnFolder":
-				if (_BtnFolderFade)
+				if (_BtnFolderFade.IsActive)
 				{
 					FlurryWrapper.logEvent("BtnFolderPressed",false);
 					audio.Play();

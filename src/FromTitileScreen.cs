@@ -43,7 +43,7 @@ public class FromTitileScreen : MonoBehaviour {
 		}
 	}
 	
-	void OnGUI()
+	void Update()
 	{
 		UpdateFadeOut();
 		if(m_bUpdateWhite)

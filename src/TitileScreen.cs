@@ -39,7 +39,7 @@ public class TitileScreen : MonoBehaviour {
 		m_vColor.a = 0f;
 		_GUITexture.color = m_vColor;
 	}
-	void OnGUI()
+	void Update()
 	{
 		if(GameInput.GetKeyUp(KeyCode.Escape))
 		{

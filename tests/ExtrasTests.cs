@@ -54,6 +54,14 @@ public class ExtrasTests : GameTest
 		Assert.InRange(PlayerPrefs.GetFloat("PlayedTime", 0), 30, 40);
 		Enter(1);
 		Assert.Null(Go("Crystal1"));
+		// Paused and resumed while the monsters load, then closed: the total is kept.
+		Leave();
+		Run("tap BtnStrStage1");
+		while (Application.loadedLevelName != "Game_music01")
+			P.Frame();
+		Run("wait 0.03", "pause", "resume");
+		P.Stop();
+		Assert.InRange(PlayerPrefs.GetFloat("PlayedTime", 0), 30, 50);
 	}
 
 	[Fact]

@@ -163,9 +163,10 @@ public class StageTests : GameTest
 	public void J10_RecordSavesToFirstEmptySlot()
 	{
 		StartStage(1);
-		Run("tap 1.BtnRecord", "wait 1");
+		// The folder button fading out with the others opens nothing.
+		Run("tap 1.BtnRecord", "tap 2.BtnFolder", "wait 1");
 		Assert.True(Menu._BtnRecordGlow.activeSelf);
-		Assert.False(Menu._BtnFolderFade.Visible || Menu._BtnRandomFade.Visible || Menu._BtnPlayFade.Visible);
+		Assert.False(Menu._BtnFolderFade.Visible || Menu._BtnRandomFade.Visible || Menu._BtnPlayFade.Visible || Shown("DialogSongSelector"));
 		Run("wait 2", "tap 1.BtnRecord", "wait 1.5");
 		Assert.True(Shown("DialogSongSelector"));
 		Assert.Contains("Keyboard open: New Song 1", Log);

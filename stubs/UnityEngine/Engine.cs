@@ -100,7 +100,6 @@ namespace UnityEngine
 		{
 			Time.Advance(FrameStep);
 			Input.BeginFrame();
-			GuiLabels.Clear();
 			s_vFrame.Clear();
 			foreach (GameObject go in s_vObjects)
 				if (!go.m_bAsset && !go.m_bDestroyed && go.activeInHierarchy) s_vFrame.AddRange(go.m_vComponents);
@@ -124,8 +123,13 @@ namespace UnityEngine
 				foreach (Component c in go.m_vComponents)
 					if (c is AudioSource && Live((Behaviour)c)) ((AudioSource)c).Advance(Time.deltaTime);
 			CheckTriggers();
-			foreach (MonoBehaviour mb in vBehaviours)
-				if (mb.m_bStarted && Live(mb)) Send(mb, "OnGUI");
+			// OnGUI runs once for the layout event and once for the repaint, as in the engine.
+			for (int nPass = 0; nPass < 2; nPass++)
+			{
+				GuiLabels.Clear();
+				foreach (MonoBehaviour mb in vBehaviours)
+					if (mb.m_bStarted && Live(mb)) Send(mb, "OnGUI");
+			}
 			EndFrame();
 		}
 
