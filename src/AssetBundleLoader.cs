@@ -6,7 +6,7 @@ using System.IO;
 
 /// <summary>
 /// Static cache of opened bundles keyed by name; entries live until UnloadBundle or UnloadAll, and
-/// a name added twice through Add would throw.
+/// two loads of one name at once both end without an error.
 /// </summary>
 public class AssetBundleLoader
 {
@@ -69,7 +69,7 @@ public class AssetBundleLoader
 			    var assetBundles = download.assetBundle;
 			    if(assetBundles != null)
 			    {
-					m_vLoadedBundles.Add(strName,assetBundles);
+					m_vLoadedBundles[strName] = assetBundles;
 					if(EventBundleDidLoad != null)
 				    {
 					   EventBundleDidLoad(assetBundles,strName);
@@ -86,7 +86,7 @@ public class AssetBundleLoader
 			        {
 						UnityEngine.Debug.Log("zaladowalem bundle "+ strName);
 						SaveAssetBundle(download,strName);
-						m_vLoadedBundles.Add(strName,assetBundle);
+						m_vLoadedBundles[strName] = assetBundle;
 						if(EventBundleDidLoad != null)
 					    {
 						   EventBundleDidLoad(assetBundle,strName);
@@ -185,7 +185,7 @@ public class AssetBundleLoader
 			}
 			else
 			{
-				m_vLoadedBundles.Add(strName,coDownload.assetBundle);
+				m_vLoadedBundles[strName] = coDownload.assetBundle;
 				if(EventBundleSceneDidLoad != null)
 				{
 				   EventBundleSceneDidLoad(coDownload.assetBundle,strName);

@@ -51,12 +51,11 @@ public class AudioFadeInOut : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The timer advances by the fixed step on every frame, not by the frame time, so the fade's
-	/// real length depends on frame rate.
+	/// The timer advances by the frame time, so the fade lasts _TimeFadeIn seconds at any frame rate.
 	/// </summary>
 	private void UpdateFadeIn()
 	{
-		m_fFadeInOutTimer += Time.fixedDeltaTime;
+		m_fFadeInOutTimer += Time.deltaTime;
 		
 		if( m_fFadeInOutTimer >= _TimeFadeIn )
 		{
@@ -71,7 +70,7 @@ public class AudioFadeInOut : MonoBehaviour {
 
 	private void UpdateFadeOut()
 	{
-		m_fFadeInOutTimer -= Time.fixedDeltaTime;
+		m_fFadeInOutTimer -= Time.deltaTime;
 		
 		if( m_fFadeInOutTimer <= 0.0f )
 		{
@@ -104,6 +103,7 @@ public class AudioFadeInOut : MonoBehaviour {
 	{
 		if( m_eState == EState.PAUSE || m_eState == EState.STOP )
 		{
+			_AudioSource.volume = m_fCurrentVolume;
 			_AudioSource.Play();
 			m_eState = EState.PLAY;
 		}

@@ -194,12 +194,13 @@ public class BorderedGUI : MonoBehaviour
             pos.x -= Wymiary.x;
             break;
         case eZaczepienie.LewyDolny:
-            // Bottom anchors add height because rows grow upward in y from the base row.
-            pos.y += Wymiary.y;
+            // Rows run from the top edge at y 0 to the bottom edge at Wymiary.y, so bottom
+            // anchors take the height off.
+            pos.y -= Wymiary.y;
             break;
         case eZaczepienie.PrawyDolny:
             pos.x -= Wymiary.x;
-            pos.y += Wymiary.y;
+            pos.y -= Wymiary.y;
             break;
         }
 

@@ -50,6 +50,9 @@ public class DialogBounceFadeInOut : DialogInOut
             }
             else
             {
+                // From the hold the fade-out starts at full glow.
+                if (m_eState == EState.ACTIVE_GLOW)
+                    m_fTimer = _FadeInOutTime;
                 if (m_eState == EState.ACTIVE_GLOW || m_eState == EState.FADE_IN_GLOW)
                 {
                     m_eState = EState.FADE_OUT_GLOW;

@@ -163,9 +163,9 @@ public class DialogFadeInOut : DialogInOut
 	{
 		if(bVisible)
 		{
-			// The curve is evaluated here and again in SetBlend, so full alpha is the curve
-			// applied twice to 1.
-			SetBlend(_Animation.Evaluate(1));
+			// SetBlend evaluates the curve, so full alpha is the curve's value at 1, as after a
+			// fade-in.
+			SetBlend(1);
 			m_eState = EState.ACTIVE_GLOW;
 			gameObject.SetActive(true);
 			m_fTimer = _FadeInOutTime;

@@ -108,7 +108,7 @@ public class DialogSongSelector : TDialog
 
 			for (int j = 0; j < _Slots.Length; j++)
 			{
-				_Slots[j].BtnPlayVisible =  !value;
+				_Slots[j].BtnPlayVisible =  !value && !_Slots[j].IsEmpty;
 			}
 		}
 	}

@@ -64,6 +64,7 @@ public class DialogStageBanner : TDialog
 		}
 		else if (!m_bQuitStage)
 		{
+			m_biAdsVisible = false;
 			_BannerMeshRenderer.enabled = true;
 		}
 	}

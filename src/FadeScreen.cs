@@ -10,7 +10,7 @@ public class FadeScreen : MonoBehaviour
 	public DialogFadeInOut _FadeInOut;
 	public Renderer _BgrndCenterSide;
 	
-	private string m_strStageName = string.Empty;
+	private string m_strStageName = "MainMenu";
 	private int m_nStageNr;
 
 

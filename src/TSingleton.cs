@@ -29,8 +29,8 @@ public class TSingleton<T> : MonoBehaviour where T : class
 	
 	public virtual void OnDestroy()
 	{
-		// Cleared by whichever instance is destroyed, including a rejected duplicate, which leaves
-		// singleton null while the first still exists.
-		ms_Singleton = null;
+		// Cleared only by the stored instance; a rejected duplicate leaves the first in place.
+		if (ms_Singleton == this as T)
+			ms_Singleton = null;
 	}
 }

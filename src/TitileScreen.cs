@@ -32,7 +32,8 @@ public class TitileScreen : MonoBehaviour {
 		// Cleared here so FromTitileScreen plays only once the sequence has finished and set this
 		// key to "TitleScreen".
 		PlayerPrefs.SetString("LoadingStageName",string.Empty);
-		_GUITexture.texture = TitleImages[m_nActiveImg];
+		if(TitleImages.Length > 0)
+			_GUITexture.texture = TitleImages[m_nActiveImg];
 		// Same square, centred inset as in FromTitileScreen.
 		_GUITexture.pixelInset	= new Rect(0,(Screen.height - Screen.width)/2 ,Screen.width	,Screen.width);
 		m_vColor = _GUITexture.color;

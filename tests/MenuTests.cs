@@ -405,6 +405,10 @@ public class MenuTests : GameTest
 		Assert.Equal(0.3f, m.vertices[5].x - m.vertices[0].x, 4);
 		Assert.Equal(8f, m.vertices[3].x - m.vertices[0].x, 4);
 		Assert.Equal(-4f, m.vertices[0].x, 4);
+		// Anchored at its bottom left, the bottom row sits on Pozycja.
+		b.Zaczepienie = BorderedGUI.eZaczepienie.LewyDolny;
+		b.UpdateSize();
+		Assert.Equal(Vector3.zero, m.vertices[12]);
 	}
 
 	[Fact]
