@@ -145,9 +145,9 @@ public class AssetBundleLoader
 		var strPath = GetiPhoneDocumentsPath() + "/"+strName+".assetbundle";
 		// FileMode.Create truncates any existing file, so a partial write leaves a broken cache
 		// file, which the fallback path above then replaces.
-		var berySader = new FileStream( strPath, FileMode.Create );	
-		berySader.Write(coWWW.bytes, 0, coWWW.bytes.Length );	
-		berySader.Close(); 
+		var coFileStream = new FileStream( strPath, FileMode.Create );	
+		coFileStream.Write(coWWW.bytes, 0, coWWW.bytes.Length );	
+		coFileStream.Close(); 
 	    UnityEngine.Debug.Log("Cache saved: " + strPath); 	
 	}
 	

@@ -75,7 +75,7 @@ public class DialogConfirm : TDialog
 	}
 	#endregion	
 	
-	public void InitText(GameObject strText)
+	public void InitText(GameObject coText)
 	{
 		 // All three texts are switched off first, so only the one passed in stays visible even
 		 // when the dialog is reused.
@@ -83,7 +83,7 @@ public class DialogConfirm : TDialog
 		 _TextQuitGame.SetActive(false);
 		 _TextQuitStage.SetActive(false);
 		
-		strText.SetActive(true);
+		coText.SetActive(true);
 	}
 	
 	public override void EvEndHiding()

@@ -76,8 +76,8 @@ public class DialogCredits : TDialog {
 	{
 		// Both points go through the same camera, so the world-space y difference moves the scroll
 		// exactly with the finger.
-		Vector3 vPos3 = coCamera.ScreenToWorldPoint(vPos) - coCamera.ScreenToWorldPoint(m_vPrevTouchPos);
-		m_COTransform.position += Vector3.up * vPos3.y; 
+		Vector3 vDelta = coCamera.ScreenToWorldPoint(vPos) - coCamera.ScreenToWorldPoint(m_vPrevTouchPos);
+		m_COTransform.position += Vector3.up * vDelta.y; 
 		// Storing the current point makes each call add only the change since the last frame.
 		m_vPrevTouchPos = vPos;
 	}

@@ -365,13 +365,13 @@ public class DialogManager : TSingleton<DialogManager>
 		// Deklaracja wektora do przetrzymywania tymczasowych danych w pêtli
 		Vector3 vPos;
 		
-		Vector3 vPos3 = _Camera.transform.position;
+		Vector3 vCameraPos = _Camera.transform.position;
 		for(int i = 0; i < m_vOpenedDialogs.Count; i++)
 		{
 			// Zapis pozycji aktualnie przetwarzanego dialogu do zmiennej wektorowej    
 			vPos = m_vOpenedDialogs[i].transform.position;
 			// Obliczanie nowego po³o¿enia na osi Z        
-			vPos.z = (_Camera.transform.forward * (_Camera.far - (i + 2) * fZStep)).z + vPos3.z;
+			vPos.z = (_Camera.transform.forward * (_Camera.far - (i + 2) * fZStep)).z + vCameraPos.z;
 			// Przypisanie dialogowi nowego po³o¿enia    
 			m_vOpenedDialogs[i].transform.position = vPos;
 		}

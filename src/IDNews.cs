@@ -90,16 +90,16 @@ public class IDNews : MonoBehaviour {
 		}
 	}
 	
-	IEnumerator DownloadNewsVersion(string strTexName)
+	IEnumerator DownloadNewsVersion(string strUrl)
 	{
 		// Adding the current time makes each request URL different so a cached copy is not
 		// returned.
-		strTexName += "?dummy="+Time.time;	// no chace
-		WWW	www = new WWW(strTexName);
+		strUrl += "?dummy="+Time.time;	// no chace
+		WWW	www = new WWW(strUrl);
 		yield return www;
 		if(www.error != null)
 		{
-			print("No text file with version number "+strTexName+" Error = "+www.error);
+			print("No text file with version number "+strUrl+" Error = "+www.error);
 			if(EventTextureFailDownloaded != null)
 			{
 				EventTextureFailDownloaded();
@@ -109,12 +109,12 @@ public class IDNews : MonoBehaviour {
 		{
 			try
 			{
-				int nDownloadedersion = int.Parse(www.text) ;
+				int nDownloadedVersion = int.Parse(www.text) ;
 				// Texture and link are fetched only when the version differs from the stored one,
 				// so repeating with the same version does nothing.
-				if(nDownloadedersion != m_nNewsVersion)	// it is new News
+				if(nDownloadedVersion != m_nNewsVersion)	// it is new News
 				{
-					m_nNewsVersion = nDownloadedersion;	// zapamietujemy wersje newsa;
+					m_nNewsVersion = nDownloadedVersion;	// zapamietujemy wersje newsa;
 					
 					StartCoroutine( DownloadTexture(_TextureAdressAndroid));
 					StartCoroutine( DownloadNewsLink(_AndroidLink));
@@ -124,7 +124,7 @@ public class IDNews : MonoBehaviour {
 			{
 				// A non-numeric file marks the news invalid, which disables the banner link.
 				m_nNewsVersion = -1;
-				print("Error = "+e.Message+"\nNiepoprawna zawartosc pliku txt z "+strTexName+" = "+www.text);
+				print("Error = "+e.Message+"\nNiepoprawna zawartosc pliku txt z "+strUrl+" = "+www.text);
 				if(EventTextureFailDownloaded != null)
 				{
 					EventTextureFailDownloaded();
@@ -135,10 +135,10 @@ public class IDNews : MonoBehaviour {
 		yield return null;
 	}
 	
-	IEnumerator DownloadNewsLink(string strTexName)
+	IEnumerator DownloadNewsLink(string strUrl)
 	{
-		strTexName += "?dummy="+Time.time;	// no chace
-		WWW	www = new WWW(strTexName);
+		strUrl += "?dummy="+Time.time;	// no chace
+		WWW	www = new WWW(strUrl);
 		yield return www;
 		if(www.error == null)
 		{
@@ -159,15 +159,15 @@ public class IDNews : MonoBehaviour {
 		yield return null;
 	}
 	
-	IEnumerator DownloadTexture(string strTexName)
+	IEnumerator DownloadTexture(string strUrl)
 	{
-		strTexName += "?dummy="+Time.time;	// no chace
-		WWW	www = new WWW(strTexName);
+		strUrl += "?dummy="+Time.time;	// no chace
+		WWW	www = new WWW(strUrl);
 		yield return www;
 		if(www.error != null)
 		{
 			m_nNewsVersion = -1;
-			print("No texture to download from "+strTexName);
+			print("No texture to download from "+strUrl);
 			if(EventTextureFailDownloaded != null)
 			{
 				EventTextureFailDownloaded();
