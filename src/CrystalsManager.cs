@@ -310,7 +310,7 @@ public class CrystalsManager : MonoBehaviour {
 				{
 					// Volume follows how full the stage is; for example, 2 monsters in 4 slots
 					// evaluates the curve at 0.5.
-					coAudio.volume = _AnimVolume.Evaluate((float)m_nNumMonstersOnStage / (float)m_nTotalNumSlots);
+					coAudio.volume = _AnimVolume.Evaluate((float)m_nNumMonstersOnStage / m_nTotalNumSlots);
 					m_vPlayingAudio.Add(coAudio);
 					m_nLastCrystalIndexPressed = nIndex;
 				}

@@ -61,10 +61,10 @@ public class DialogAudioFilters : MonoBehaviour
 		m_COBtnCollider = _ButtonSlider.collider;
         // Unlocked panels listen for touches right away; locked ones hide and, if crystals are
         // enabled, wait for monster loading to check play time.
-        m_bMoonwalkAvailable = PlayerPrefs.GetInt("MoonwalkEnabled", 0) == 1 ? true : false;
+        m_bMoonwalkAvailable = PlayerPrefs.GetInt("MoonwalkEnabled", 0) == 1;
         if (!m_bMoonwalkAvailable)
         {
-            m_bCrystalsAvailable = PlayerPrefs.GetInt("CrystalsEnabled", 0) == 1 ? true : false;
+            m_bCrystalsAvailable = PlayerPrefs.GetInt("CrystalsEnabled", 0) == 1;
             if (m_bCrystalsAvailable)
             {
                 MonsterManager.EventEndLoading += EvEndLoadingMonsters;

@@ -132,7 +132,7 @@ public class DialogFadeInOut : DialogInOut
 		}
 		else
 		{
-			(m_fTimer) = _FadeInOutTime;
+			m_fTimer = _FadeInOutTime;
 			SetBlend(1);
 			m_eState = EState.ACTIVE_GLOW;
 			m_fActiveTimer = 0;

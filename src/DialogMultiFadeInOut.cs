@@ -194,7 +194,7 @@ public class DialogMultiFadeInOut : DialogInOut
             }
             else
             {
-                _RenderersPack[nIndex].SetBlend((fBlend) * _MainMenuDialogFadeInOut.Blend, _MaxBlend);
+                _RenderersPack[nIndex].SetBlend(fBlend * _MainMenuDialogFadeInOut.Blend, _MaxBlend);
             }
         }
     }

@@ -31,7 +31,7 @@ public class FrameRateManager : MonoBehaviour
         if (timeNow > lastInterval + updateInterval) 
         {
             // Average over the interval, e.g. 31 frames in 0.52 s gives about 59.6 FPS.
-            fps = (float)(frames / (timeNow - lastInterval));
+            fps = frames / (timeNow - lastInterval);
             frames = 0;
             lastInterval = timeNow;
         }

@@ -446,7 +446,7 @@ public class MonsterManager : MonoBehaviour {
 			int nIndex = 0;
 			int nIntSize = sizeof(int);
 			// One record is 16 bytes, so a block with 10 records takes 4 + 160 = 164 bytes.
-			int nOneRecordSize = ((sizeof(int) + 3 * sizeof(float))); // Id + time + rot + pos
+			int nOneRecordSize = sizeof(int) + 3 * sizeof(float); // Id + time + rot + pos
 
 			for (int i = 0; i < _Monsters.Length; i++) {
 				// BitConverter uses the machine's byte order, the same one used when the file was
