@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J16-J22: crystals, moonwalk and filters, the dancer, tilt lights, donation, ads.</summary>
+/// <summary>Crystals, moonwalk and filters, the dancer, tilt lights, donation, ads.</summary>
 public class ExtrasTests : GameTest
 {
 	// Back to the main menu through the quit confirmation; into a stage from there.
@@ -18,7 +18,7 @@ public class ExtrasTests : GameTest
 
 	// Play time adds up over sessions; crystals unlock at the first load after 60 s, with the notice.
 	[Fact]
-	public void J16_CrystalsAppearAtLoadAfterAMinuteOfPlay()
+	public void CrystalsAppearAtLoadAfterAMinuteOfPlay()
 	{
 		StartStage(1);
 		Run("wait 31");
@@ -46,7 +46,7 @@ public class ExtrasTests : GameTest
 	}
 
 	[Fact]
-	public void J16_PausedTimeIsNotPlayTime()
+	public void PausedTimeIsNotPlayTime()
 	{
 		StartStage(1);
 		Run("wait 20", "pause", "wait 60", "resume", "wait 10");
@@ -65,7 +65,7 @@ public class ExtrasTests : GameTest
 	}
 
 	[Fact]
-	public void J16_CrystalTouchPlaysMasterSampleAtStageVolume()
+	public void CrystalTouchPlaysMasterSampleAtStageVolume()
 	{
 		StartStage(1);
 		Run("wait 61");
@@ -98,7 +98,7 @@ public class ExtrasTests : GameTest
 
 	// Enough time with crystals off at the stage's wake: crystals now, the moonwalk at the next load.
 	[Fact]
-	public void J17_MoonwalkUnlocksAndDraggingTheDancerSweepsFilters()
+	public void MoonwalkUnlocksAndDraggingTheDancerSweepsFilters()
 	{
 		StartStage(1);
 		Run("wait 91");
@@ -149,7 +149,7 @@ public class ExtrasTests : GameTest
 	}
 
 	[Fact]
-	public void J18_FilterSliderFollowsAnyDragAndEasesBack()
+	public void FilterSliderFollowsAnyDragAndEasesBack()
 	{
 		StartStage(2);
 		LowHiPasFilter f = Find<LowHiPasFilter>();
@@ -177,7 +177,7 @@ public class ExtrasTests : GameTest
 	}
 
 	[Fact]
-	public void J19_DancerFollowsCurvesAndTurnsOnKeys()
+	public void DancerFollowsCurvesAndTurnsOnKeys()
 	{
 		StartStage(2);
 		MichaelJacksonScript mj = Find<MichaelJacksonScript>();
@@ -227,7 +227,7 @@ public class ExtrasTests : GameTest
 	}
 
 	[Fact]
-	public void J20_TiltMovesLightsInTheirBoxAndOrientationRecalibrates()
+	public void TiltMovesLightsInTheirBoxAndOrientationRecalibrates()
 	{
 		StartStage(1);
 		Run("wait 2");
@@ -256,7 +256,7 @@ public class ExtrasTests : GameTest
 	}
 
 	[Fact]
-	public void J21_DonationNeedsPaymentThenShowsRichSetAndRemovesAds()
+	public void DonationNeedsPaymentThenShowsRichSetAndRemovesAds()
 	{
 		StartStage(1);
 		Run("wait 15");
@@ -287,7 +287,7 @@ public class ExtrasTests : GameTest
 
 	// A donation lasts _NumDaysResetDonation days; then the next set comes, poor, wrapping round.
 	[Fact]
-	public void J21_DonationRunsOutAfterItsDays()
+	public void DonationRunsOutAfterItsDays()
 	{
 		foreach (var c in new[] { new { Days = 6, Tex = "Set1Rich", Set = 0 }, new { Days = 8, Tex = "Set2Poor", Set = 1 }, new { Days = 8, Tex = "Set1Poor", Set = 0 } })
 		{
@@ -305,7 +305,7 @@ public class ExtrasTests : GameTest
 	}
 
 	[Fact]
-	public void J22_AdAfter15SecondsHouseBannerLinkAndQuitRemovesAd()
+	public void AdAfter15SecondsHouseBannerLinkAndQuitRemovesAd()
 	{
 		Start(null, "wait 6", "tap BtnStrStage1");
 		while (Application.loadedLevelName != "Game_music01")
@@ -331,7 +331,7 @@ public class ExtrasTests : GameTest
 	}
 
 	[Fact]
-	public void J22_NoAdBannerAfterADonation()
+	public void NoAdBannerAfterADonation()
 	{
 		StartStage(1);
 		GoogleIABManager.RaisePurchaseSucceededForTestsOnly(Find<DonateMonster>()._PurchaseProductID);

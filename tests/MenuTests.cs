@@ -27,7 +27,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void J1_TitleImagesFadeInTurnThenMenuFadesTheLastOut()
+	public void TitleImagesFadeInTurnThenMenuFadesTheLastOut()
 	{
 		Start(null, "wait 0.5");
 		GUITexture g = Find<TitileScreen>()._GUITexture;
@@ -53,7 +53,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void J2_StageButtonFadesToTheStageAndBack_VolumeFollows()
+	public void StageButtonFadesToTheStageAndBack_VolumeFollows()
 	{
 		Start(null, "wait 6", "tap BtnStrStage1");
 		FadeScreen fs = Find<FadeScreen>();
@@ -81,7 +81,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void J3_ExitAsksToQuit_NoCloses_YesQuits_EscapeToo()
+	public void ExitAsksToQuit_NoCloses_YesQuits_EscapeToo()
 	{
 		Start(null, "wait 6", "tap BtnExit", "wait 1");
 		Assert.True(On("DialogConfirm/TextQuitGame"));
@@ -99,7 +99,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void J4_CreditsScrollAndFollowADrag_BackOrEscapeReturns()
+	public void CreditsScrollAndFollowADrag_BackOrEscapeReturns()
 	{
 		Start(null, "wait 6", "tap BtnCredits", "wait 1");
 		Assert.True(On("Credits"));
@@ -120,14 +120,14 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void J5_LinksOpenTheirAddresses()
+	public void LinksOpenTheirAddresses()
 	{
 		Start(null, "wait 6", "tap BtnMoreGames", "tap BtnIDLogo");
 		Assert.Equal(new[] { "http://www.gamestudio.example/MoreGames/", "http://gamestudio.example" }, Engine.OpenedUrls);
 	}
 
 	[Fact]
-	public void J6_NewsShowsOncePerVersionFromTheFifthLaunch()
+	public void NewsShowsOncePerVersionFromTheFifthLaunch()
 	{
 		string url = News("3");
 		for (int i = 1; i <= 4; i++)
@@ -156,7 +156,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void J6_BadOrMissingNewsFilesAreReportedAsFailedDownloads()
+	public void BadOrMissingNewsFilesAreReportedAsFailedDownloads()
 	{
 		int nFails = 0;
 		Action a = () => nFails++;
@@ -188,7 +188,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void J23_SessionAndEventsReachAnalytics()
+	public void SessionAndEventsReachAnalytics()
 	{
 		StartStage(1);
 		Assert.Equal(1, Count("Flurry: session started, key FLURRY_SECONDARY_KEY_PLACEHOLDER"));
@@ -202,7 +202,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void J24_FocusModalEscapeAndMenuAnimations()
+	public void FocusModalEscapeAndMenuAnimations()
 	{
 		Start(null, "wait 6");
 		DialogMultiFadeInOut glow = Find<DialogMainMenu>()._GlowFadeInOut;
@@ -238,7 +238,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void J24_StageDialogsScaleAndBounceFadeEndInTheirCallbacks()
+	public void StageDialogsScaleAndBounceFadeEndInTheirCallbacks()
 	{
 		StartStage(1);
 		Run("tap 1.BtnRecord", "wait 1", "tap 1.BtnRecord");
@@ -256,7 +256,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void J25_FrameRateShownAsLabel()
+	public void FrameRateShownAsLabel()
 	{
 		Start(null, "wait 6");
 		Assert.Equal(30, Application.targetFrameRate);
@@ -264,7 +264,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void J26_AssetBundlesFromMemoryFileOrDownload()
+	public void AssetBundlesFromMemoryFileOrDownload()
 	{
 		AssetBundleLoader.UnloadAll();
 		Start(null);
@@ -327,7 +327,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void J27_Util_SavedTimesAnglesLerps()
+	public void Util_SavedTimesAnglesLerps()
 	{
 		Start(null);
 		Util.SaveTime("T", DateTime.Now.AddDays(-8));
@@ -344,7 +344,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void J27_ExtensionAudioSource_FadesEndInCallbacks()
+	public void ExtensionAudioSource_FadesEndInCallbacks()
 	{
 		Start(null);
 		AudioSource a = new GameObject("Src").AddComponent<AudioSource>();
@@ -369,7 +369,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void J27_ManagerSortScale_DepthByHeightKeepsScreenPoint()
+	public void ManagerSortScale_DepthByHeightKeepsScreenPoint()
 	{
 		StartStage(1);
 		ManagerSortScale m = ManagerSortScale.singleton;
@@ -385,7 +385,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void J27_BorderedGUI_NineSliceKeepsCorners()
+	public void BorderedGUI_NineSliceKeepsCorners()
 	{
 		Start(null, "wait 6", "tap BtnExit", "wait 1");
 		BorderedGUI b = Go("DialogConfirm/Frame").GetComponent<BorderedGUI>();
@@ -412,7 +412,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void J27_AudioFadeInOut_MonsterSongFadesInOnSlotAndOutHome()
+	public void AudioFadeInOut_MonsterSongFadesInOnSlotAndOutHome()
 	{
 		StartStage(1);
 		AudioFadeInOut f = Go("Monster2").GetComponent<AudioFadeInOut>();
@@ -431,7 +431,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void J27_TSingleton_FirstKeptNextSceneTakesOver()
+	public void TSingleton_FirstKeptNextSceneTakesOver()
 	{
 		Start(null, "wait 6");
 		DialogManager first = DialogManager.singleton;

@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Stage jobs J7-J15 and MonsterManager's rules, driven from the start through the player.
+// The stage and MonsterManager's rules, driven from the start through the player.
 public class StageTests : GameTest
 {
 	static MonsterManager MM { get { return MonsterManager.singleton; } }
@@ -26,7 +26,7 @@ public class StageTests : GameTest
 	}
 
 	[Fact]
-	public void J7_StageLoadsMonstersOneByOneThenStarts()
+	public void StageLoadsMonstersOneByOneThenStarts()
 	{
 		Start(null, "wait 6", "tap BtnStrStage1");
 		while (Application.loadedLevelName != "Game_music01")
@@ -50,7 +50,7 @@ public class StageTests : GameTest
 	}
 
 	[Fact]
-	public void J8_DragOntoSlotSwapsAndGoesHome()
+	public void DragOntoSlotSwapsAndGoesHome()
 	{
 		StartStage(1);
 		int nIn = 0, nOut = 0;
@@ -118,7 +118,7 @@ public class StageTests : GameTest
 	}
 
 	[Fact]
-	public void J9_RandomizerActsEveryOtherLoopUntilOff()
+	public void RandomizerActsEveryOtherLoopUntilOff()
 	{
 		StartStage(2);
 		List<int> vCounts = new List<int>();
@@ -160,7 +160,7 @@ public class StageTests : GameTest
 	}
 
 	[Fact]
-	public void J10_RecordSavesToFirstEmptySlot()
+	public void RecordSavesToFirstEmptySlot()
 	{
 		StartStage(1);
 		// The folder button fading out with the others opens nothing.
@@ -180,7 +180,7 @@ public class StageTests : GameTest
 	}
 
 	[Fact]
-	public void J11_PlaySavedSongAfterStageReload()
+	public void PlaySavedSongAfterStageReload()
 	{
 		StartStage(1);
 		Record("Tune");
@@ -254,7 +254,7 @@ public class StageTests : GameTest
 	}
 
 	[Fact]
-	public void J12_DeleteAsksThenYesRemovesSong()
+	public void DeleteAsksThenYesRemovesSong()
 	{
 		StartStage(1);
 		Record("Tune");
@@ -271,7 +271,7 @@ public class StageTests : GameTest
 	}
 
 	[Fact]
-	public void J13_AllSlotsFullRecordDeletesFirst()
+	public void AllSlotsFullRecordDeletesFirst()
 	{
 		StartStage(1);
 		for (int i = 1; i <= 4; i++)
@@ -293,7 +293,7 @@ public class StageTests : GameTest
 	}
 
 	[Fact]
-	public void J14_PlayScriptedLoopsHeldSongAndEndsRandom()
+	public void PlayScriptedLoopsHeldSongAndEndsRandom()
 	{
 		StartStage(1);
 		Record("Tune");
@@ -325,7 +325,7 @@ public class StageTests : GameTest
 	}
 
 	[Fact]
-	public void J15_QuitStageConfirmsThenFadesToMainMenu()
+	public void QuitStageConfirmsThenFadesToMainMenu()
 	{
 		StartStage(1);
 		DialogConfirm c = D<DialogConfirm>("DialogConfirm");
@@ -348,10 +348,10 @@ public class StageTests : GameTest
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 	}
 
-	// Issue 8, slip 1: with random on, play scripted, record and a saved song's start each switch it
+	// With random on, play scripted, record and a saved song's start each switch it
 	// off and raise EventRandomEnabled, which nothing subscribes to.
 	[Fact]
-	public void Slip1_RandomOnThenPlayRecordOrSavedSongThrowsNothing()
+	public void RandomOnThenPlayRecordOrSavedSongThrowsNothing()
 	{
 		StartStage(1);
 		Run("tap 4.BtnRandom", "tap 3.BtnPlayScripted", "tap 4.BtnRandom");
@@ -364,9 +364,9 @@ public class StageTests : GameTest
 		Assert.DoesNotContain("not loaded", Log);
 	}
 
-	// Issue 8, slip 2: a monster of weight 0 is never drawn while another has weight.
+	// A monster of weight 0 is never drawn while another has weight.
 	[Fact]
-	public void Slip2_RandomAddSkipsZeroWeights()
+	public void RandomAddSkipsZeroWeights()
 	{
 		StartStage(1);
 		foreach (Item m in MM._Monsters)
